@@ -140,6 +140,10 @@ namespace RENMEVIA
                             {
                                 sub_node_name = element1.ChildNodes[i].Name.ToUpper();
                             }
+                            else if (toupper == "L")
+                            {
+                                sub_node_name = element1.ChildNodes[i].Name.ToLower();
+                            }
                             else
                             {
                                 sub_node_name = element1.ChildNodes[i].Name;
