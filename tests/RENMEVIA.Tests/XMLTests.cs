@@ -57,7 +57,7 @@ namespace RENMEVIA
 
         static string writeStylesheet(string name)
         {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + name + ".xslt");
+            string path = Path.Combine(Path.GetTempPath(), "RENMEVIA_" + name + ".xslt");
             File.WriteAllText(path, stylesheet);
             return path;
         }
