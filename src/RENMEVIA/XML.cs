@@ -110,7 +110,7 @@ namespace RENMEVIA
                             node_name = element1.Name;
                         }
 
-                        element += "<" + node_name + ">" + element1.InnerText + "</" + node_name + ">";
+                        element += "<" + node_name + ">" + element1.InnerText.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</" + node_name + ">";
                     }
                 }
                 else
@@ -149,7 +149,7 @@ namespace RENMEVIA
                                 sub_node_name = element1.ChildNodes[i].Name;
                             }
 
-                            element += "<" + sub_node_name + ">" + element1.ChildNodes[i].InnerText + "</" + sub_node_name + ">";
+                            element += "<" + sub_node_name + ">" + element1.ChildNodes[i].InnerText.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</" + sub_node_name + ">";
                         }
 
                         element += "</" + node_name + ">";
@@ -197,7 +197,7 @@ namespace RENMEVIA
             string result = string.Empty;
             string value = string.Empty;
             UTF8Encoding encUtf = new UTF8Encoding(false);
-            string fileTemporal = "Data\\Socrates\\buildSOAPMessage_temp.xml";
+            string fileTemporal = "Data\\Socrates\\buildSOAPMessage_temp_" + Guid.NewGuid().ToString() + ".xml";
 
             if (xsltPath == "")
             {

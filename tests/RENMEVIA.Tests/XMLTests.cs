@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace RENMEVIA
@@ -27,6 +28,8 @@ namespace RENMEVIA
             Assert.Equal("<nombre>Ana</nombre><ciudad>Lugo</ciudad>", XML.getChildElement(pedido, "Cliente", "", "L"));
             Assert.Equal("<linea><articulo>A</articulo><cantidad>2</cantidad></linea><linea><articulo>B</articulo><cantidad>5</cantidad></linea>",
                 XML.getChildElement(pedido, "Lineas", "Linea", "L"));
+            Assert.Equal("<Nombre>Ana &amp; Luis &lt;SL&gt;</Nombre>", XML.getChildElement("<Cliente><Nombre>Ana &amp; Luis &lt;SL&gt;</Nombre></Cliente>", "Cliente", "", ""));
+            Assert.Equal("<Linea><Articulo>A&amp;B &lt;2&gt;</Articulo></Linea>", XML.getChildElement("<Lineas><Linea><Articulo>A&amp;B &lt;2&gt;</Articulo></Linea></Lineas>", "Lineas", "Linea", ""));
         }
 
         [Fact]
@@ -67,6 +70,14 @@ namespace RENMEVIA
         {
             Assert.Equal(envelope, XML.buildSOAPMessage("<Pedido><Numero>7</Numero></Pedido>", writeStylesheet("pedido")));
             Assert.Equal(envelope, XML.buildSOAPMessage("<Pedido><Numero>7</Numero></Pedido>", writeStylesheet("PROSIMULADOR")));
+
+            string path = writeStylesheet("pedido");
+            string[] values = new string[200];
+            Parallel.For(0, values.Length, i => values[i] = XML.buildSOAPMessage("<Pedido><Numero>" + i + "</Numero></Pedido>", path));
+            for (int i = 0; i < values.Length; i++)
+            {
+                Assert.Equal(envelope.Replace(">7<", ">" + i + "<"), values[i]);
+            }
         }
 
         [Fact]
