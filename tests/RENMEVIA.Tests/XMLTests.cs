@@ -68,10 +68,10 @@ namespace RENMEVIA
         [Fact]
         public void buildsTheEnvelopeOnOneLine()
         {
-            Assert.Equal(envelope, XML.buildSOAPMessage("<Pedido><Numero>7</Numero></Pedido>", writeStylesheet("pedido")));
+            string path = writeStylesheet("pedido");
+            Assert.Equal(envelope, XML.buildSOAPMessage("<Pedido><Numero>7</Numero></Pedido>", path));
             Assert.Equal(envelope, XML.buildSOAPMessage("<Pedido><Numero>7</Numero></Pedido>", writeStylesheet("PROSIMULADOR")));
 
-            string path = writeStylesheet("pedido");
             string[] values = new string[200];
             Parallel.For(0, values.Length, i => values[i] = XML.buildSOAPMessage("<Pedido><Numero>" + i + "</Numero></Pedido>", path));
             for (int i = 0; i < values.Length; i++)
