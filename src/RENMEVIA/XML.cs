@@ -96,21 +96,21 @@ namespace RENMEVIA
                 {
                     foreach (XmlNode node in nodes[0])
                     {
-                        XmlElement element1 = (XmlElement)node;
+                        XmlElement childElement = (XmlElement)node;
                         if (toupper == "S")
                         {
-                            node_name = element1.Name.ToUpper();
+                            node_name = childElement.Name.ToUpper();
                         }
                         else if (toupper == "L")
                         {
-                            node_name = element1.Name.ToLower();
+                            node_name = childElement.Name.ToLower();
                         }
                         else
                         {
-                            node_name = element1.Name;
+                            node_name = childElement.Name;
                         }
 
-                        element += "<" + node_name + ">" + element1.InnerText.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</" + node_name + ">";
+                        element += "<" + node_name + ">" + childElement.InnerText.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</" + node_name + ">";
                     }
                 }
                 else
@@ -118,38 +118,38 @@ namespace RENMEVIA
                     XmlNodeList nodesFound = ((XmlElement)nodes[0]).GetElementsByTagName(subnode);
                     foreach (XmlNode node in nodesFound)
                     {
-                        XmlElement element1 = (XmlElement)node;
+                        XmlElement subnodeElement = (XmlElement)node;
                         if (toupper == "S")
                         {
-                            node_name = element1.Name.ToUpper();
+                            node_name = subnodeElement.Name.ToUpper();
                         }
                         else if (toupper == "L")
                         {
-                            node_name = element1.Name.ToLower();
+                            node_name = subnodeElement.Name.ToLower();
                         }
                         else
                         {
-                            node_name = element1.Name;
+                            node_name = subnodeElement.Name;
                         }
 
                         element += "<" + node_name + ">";
 
-                        for (int i = 0; i < element1.ChildNodes.Count; i++)
+                        for (int i = 0; i < subnodeElement.ChildNodes.Count; i++)
                         {
                             if (toupper == "S")
                             {
-                                sub_node_name = element1.ChildNodes[i].Name.ToUpper();
+                                sub_node_name = subnodeElement.ChildNodes[i].Name.ToUpper();
                             }
                             else if (toupper == "L")
                             {
-                                sub_node_name = element1.ChildNodes[i].Name.ToLower();
+                                sub_node_name = subnodeElement.ChildNodes[i].Name.ToLower();
                             }
                             else
                             {
-                                sub_node_name = element1.ChildNodes[i].Name;
+                                sub_node_name = subnodeElement.ChildNodes[i].Name;
                             }
 
-                            element += "<" + sub_node_name + ">" + element1.ChildNodes[i].InnerText.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</" + sub_node_name + ">";
+                            element += "<" + sub_node_name + ">" + subnodeElement.ChildNodes[i].InnerText.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + "</" + sub_node_name + ">";
                         }
 
                         element += "</" + node_name + ">";
