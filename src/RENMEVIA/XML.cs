@@ -233,7 +233,7 @@ namespace RENMEVIA
                         if (xsltPath.Contains("PROSIMULADOR"))
                         {
                             File.Delete(fileTemporal);
-                            value = textFile.ToString().Replace("utf-16", encoding);
+                            value = textFile.Replace("utf-16", encoding);
                             value = System.Xml.Linq.XElement.Parse(value).ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
                         }
                         else
